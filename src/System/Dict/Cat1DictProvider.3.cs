@@ -1,0 +1,71 @@
+using System.Data;
+
+namespace Informant.DataProvider.System.Dict
+{
+    /// <summary>
+    /// Lookups against cat1dict. Token matching compares with upper(token) but does not upper-case
+    /// the argument, so only upper-case input can match.
+    /// </summary>
+    public class Cat1DictProvider
+    {
+        internal Cat1DictProvider()
+        {
+        }
+
+        /// <summary>
+        /// Returns null when no row matches the token.
+        /// </summary>
+        public string GetNameByToken(string strToken)
+        {
+            string strSql = string.Format("select * from cat1dict where upper(token)='{0}'", Parser.PrepareParamater(strToken));
+            DataTable dtRows = DataBase.DBHelper.DataTable(strSql);
+            if (dtRows.Rows.Count > 0)
+            {
+                return dtRows.Rows[0]["Name"].ToString();
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Returns 0 both when no row matches and when the ID column does not parse.
+        /// </summary>
+        public int GetIDByToken(string strToken)
+        {
+            int id = 0;
+
+            string strSql = string.Format("select * from cat1dict where upper(token)='{0}'", Parser.PrepareParamater(strToken));
+            DataTable dtRows = DataBase.DBHelper.DataTable(strSql);
+            if (dtRows.Rows.Count > 0)
+            {
+                int.TryParse(dtRows.Rows[0]["ID"].ToString(), out id);
+            }
+            return id;
+        }
+
+        public string GetNameByID(int id)
+        {
+            string strSql = string.Format("select * from cat1dict where id={0}", id);
+            DataTable dtRows = DataBase.DBHelper.DataTable(strSql);
+            if (dtRows.Rows.Count > 0)
+            {
+                return dtRows.Rows[0]["Name"].ToString();
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Returns "00" rather than null when no row matches, so callers always get a token string.
+        /// </summary>
+        public string GetTokenByID(int iCat1ID)
+        {
+            string strSql = string.Format("select * from cat1dict where id={0}", iCat1ID);
+            DataTable dtRows = DataBase.DBHelper.DataTable(strSql);
+            if (dtRows.Rows.Count > 0)
+            {
+                return dtRows.Rows[0]["Token"].ToString();
+            }
+
+            return "00";
+        }
+    }
+}
