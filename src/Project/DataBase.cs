@@ -22,7 +22,7 @@ namespace Informant.DataProvider.Project
     /// Built only through CreateInstance, because the constructor is private. Each instance owns
     /// one DBHelper, and every provider getter below passes that same helper to its provider.
     /// </summary>
-    public class DataBase
+    public partial class DataBase
     {
         /// <summary>
         /// The path given to CreateInstance. ProjectFile returns it, and UpgradeDataBase puts it in
@@ -519,7 +519,7 @@ namespace Informant.DataProvider.Project
 
                 // Template id, template unique id, path, tag, BHSet and Memo are left empty for
                 // user documents.
-                TreeNodeInfo nodeInfo = TreeNodeProvider.InsertTreeNode(parentNodeInfo.TreeID, parentId, newSeqNo, (int)TreeNodeType.UserDocument, imageID, strName, null, 0, newObj.ID, null, null, null, null, tran);
+                TreeNodeInfo nodeInfo = TreeNodeProvider.InsertTreeNode(parentNodeInfo.TreeID, parentId, newSeqNo, (int)TreeNodeTypeEnum.File, imageID, strName, null, 0, newObj.ID, null, null, null, null, tran);
                 if (nodeInfo != null)
                 {
                     tran.Commit();

@@ -20,7 +20,7 @@ namespace Informant.DataProvider.Project
     /// Holds no state beyond the DBHelper, and none of its methods cache rows, so every call reads
     /// the database again.
     /// </summary>
-    public class ObjectDataProvider
+    public partial class ObjectDataProvider
     {
         #region 字段
         /// <summary>

@@ -60,5 +60,8 @@ namespace Informant.DataProvider.Project
                 m_TotalNum = value;
             }
         }
+        public ObjectPtrDataInfo()
+        {
+        }
     }
 }

@@ -59,39 +59,4 @@ namespace Informant.DataProvider.Project
             DBHelper.ExecuteSql(sql);
         }
     }
-    /// <summary>
-    /// Plain holder for one objectptr row, filled from a DataRow by Parser.ParseFromDataRow in
-    /// GetObjectPtrInfo.
-    /// </summary>
-    public class ObjectPtrDataInfo
-    {
-        private int m_ID;
-        private int m_TemplateID;
-        private string m_TemplateName;
-        private int m_TotalNum;
-
-        public int ID
-        {
-            get { return m_ID; }
-            set { m_ID = value; }
-        }
-        public int TemplateID
-        {
-            get { return m_TemplateID; }
-            set { m_TemplateID = value; }
-        }
-        public string TemplateName
-        {
-            get { return m_TemplateName; }
-            set { m_TemplateName = value; }
-        }
-        public int TotalNum
-        {
-            get { return m_TotalNum; }
-            set { m_TotalNum = value; }
-        }
-        public ObjectPtrDataInfo()
-        {
-        }
-    }
 }

@@ -55,7 +55,7 @@ namespace Informant.DataProvider.Project
             {
                 // A new row takes its DBID from DBInfo and the current time as both its create and
                 // modify date.
-                strSQL = string.Format("insert into project(name,dbid,createdate,lastmodifydate) values('{0}','{1}','{2}','{3}')", Parser.PrepareParamater(projectName), DataBase.Instance.DBInfoProvider.DBInfo.DBID, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+                strSQL = string.Format("insert into project(name,dbid,createdate,lastmodifydate) values('{0}','{1}','{2}','{3}')", Parser.PrepareParamater(projectName), System.DataBase.Instance.DBInfoProvider.DBInfo.DBID, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             }
             DBHelper.ExecuteSql(strSQL);
         }

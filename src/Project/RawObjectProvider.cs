@@ -9,7 +9,6 @@
 using System;
 using System.Data;
 using Informant.DataProvider.System;
-using Informant.DataProvider.Project.Templates;
 using CNBUILDER.DA;
 
 namespace Informant.DataProvider.Project
@@ -113,7 +112,7 @@ namespace Informant.DataProvider.Project
                 objInfo.ObjectStatusID = 2;
                 // The category id is looked up by its fixed name through the global
                 // DataBase.Instance, not through this provider's DBHelper.
-                objInfo.CategoryID = DataBase.Instance.CategoryDictProvider
+                objInfo.CategoryID = System.DataBase.Instance.CategoryDictProvider
                     .GetCategoryIDByName("原始记录");
                 // The object row must be written first, because the rawobject row needs the ID
                 // that InsertObject returns.
@@ -160,7 +159,7 @@ namespace Informant.DataProvider.Project
             objInfo.CreateDate = DateTime.Now;
             objInfo.ObjectTypeID = 1;
             objInfo.ObjectStatusID = 2;
-            objInfo.CategoryID = DataBase.Instance.CategoryDictProvider
+            objInfo.CategoryID = System.DataBase.Instance.CategoryDictProvider
                 .GetCategoryIDByName("原始记录");
             ObjectDataInfo retObjInfo = objectDataProvider.InsertObject(objInfo, false, 0, tran);
 

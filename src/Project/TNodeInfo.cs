@@ -7,9 +7,9 @@ using System.Collections.Generic;
 
 namespace Informant.DataProvider.Project
 {
-    public class TNodeInfo : Tree.TreeNodeInfo
+    public class TNodeInfo : DataProvider.Tree.TreeNodeInfo
     {
-        public TNodeInfo(Tree.TreeNodeInfo nodeInfo)
+        public TNodeInfo(DataProvider.Tree.TreeNodeInfo nodeInfo)
         {
             BHSet = nodeInfo.BHSet;
             Cat1ID = nodeInfo.Cat1ID;

@@ -385,22 +385,22 @@ namespace Informant.DataProvider.Template
                             MYDBCommand cmd = new MYDBCommand(sqlIns, m_DB.Connection, tran);
                             cmd.Parameters.Clear();
                             // ID goes first here, matching the insert column list.
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["ID"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.String, dr["Name"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["ObjectTypeID"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["FileTypeID"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.String, dr["Serial"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["CategoryID"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["Cat1ID"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["Cat2ID"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["Cat3ID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["ID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.String, dr["Name"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["ObjectTypeID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["FileTypeID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.String, dr["Serial"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["CategoryID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["Cat1ID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["Cat2ID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["Cat3ID"]));
                             if(contCat4ID)
-                                cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["Cat4ID"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["ObjectStatusID"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Binary, dr["Data"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Binary, dr["Inc"]));
+                                cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["Cat4ID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["ObjectStatusID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Binary, dr["Data"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Binary, dr["Inc"]));
                             if (contIs50300)
-                                cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Boolean, dr["Is50300"]));
+                                cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Boolean, dr["Is50300"]));
                             cmd.ExecuteNonQuery();
                         }
                         else
@@ -408,24 +408,24 @@ namespace Informant.DataProvider.Template
                             //存在，那么更新
                             MYDBCommand cmd = new MYDBCommand(sqlUpd, m_DB.Connection, tran);
                             cmd.Parameters.Clear();
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.String, dr["Name"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["ObjectTypeID"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["FileTypeID"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.String, dr["Serial"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["CategoryID"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["Cat1ID"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["Cat2ID"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["Cat3ID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.String, dr["Name"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["ObjectTypeID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["FileTypeID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.String, dr["Serial"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["CategoryID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["Cat1ID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["Cat2ID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["Cat3ID"]));
                             if (contCat4ID)
-                                cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["Cat4ID"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["ObjectStatusID"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Binary, dr["Data"]));
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Binary, dr["Inc"]));
+                                cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["Cat4ID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["ObjectStatusID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Binary, dr["Data"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Binary, dr["Inc"]));
                             if (contIs50300)
-                                cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Boolean, dr["Is50300"]));
+                                cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Boolean, dr["Is50300"]));
                             // ID goes last, binding the where id=? placeholder after all the set
                             // values.
-                            cmd.Parameters.Add(new MYDBParameter(System.Data.DbType.Int64, dr["ID"]));
+                            cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["ID"]));
                             cmd.ExecuteNonQuery();
                         }
                     }

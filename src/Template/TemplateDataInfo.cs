@@ -203,5 +203,19 @@ namespace Informant.DataProvider.Template
                 m_Inc = value;
             }
         }
+        private int m_Cat4ID;
+
+        public int Cat4ID
+        {
+            get { return m_Cat4ID; }
+            set { m_Cat4ID = value; }
+        }
+        private bool m_Is50300;
+
+        public bool Is50300
+        {
+            get { return m_Is50300; }
+            set { m_Is50300 = value; }
+        }
     }
 }

@@ -3,14 +3,14 @@ namespace Informant.DataProvider.Project.Dict
     /// <summary>
     /// Empty placeholder; it holds no state or behaviour.
     /// </summary>
-    class FileTypeDictProvider
+    partial class FileTypeDictProvider
     {
         public FileTypeDictProvider()
         {
         }
     }
 
-    public class FileTypeInfo
+    public partial class FileTypeInfo
     {
         public FileTypeInfo()
         { 

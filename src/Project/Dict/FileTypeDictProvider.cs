@@ -5,11 +5,11 @@ using CNBUILDER.DA;
 
 namespace Informant.DataProvider.Project.Dict
 {
-    class FileTypeDictProvider
+    partial class FileTypeDictProvider
     {
     }
 
-    public class FileTypeInfo
+    public partial class FileTypeInfo
     {
     }
 }

@@ -95,7 +95,7 @@ namespace Informant.DataProvider.Project.Dict
         /// Stays null until the first UpdateCache call or cached lookup, and is replaced as a whole
         /// on every UpdateCache.
         /// </summary>
-        private System.Data.DataTable dtLocalVarDictCache ;
+        private global::System.Data.DataTable dtLocalVarDictCache ;
 
         /// <summary>
         /// 更新缓存
@@ -122,7 +122,7 @@ namespace Informant.DataProvider.Project.Dict
             {
                 // The quotes in the name are doubled before it goes into the DataTable.Select
                 // filter, so a name such as O'Neil stays one string literal.
-                System.Data.DataRow[] rows = dtLocalVarDictCache.Select("var='" + EscapeFilterValue(var) + "'");
+                global::System.Data.DataRow[] rows = dtLocalVarDictCache.Select("var='" + EscapeFilterValue(var) + "'");
                 // Needs exactly one match: no rows, or two rows with the same var, both give null,
                 // whereas the direct query above returns the first of several.
                 if (rows.Length == 1)
@@ -139,44 +139,5 @@ namespace Informant.DataProvider.Project.Dict
             // concatenated into the filter it gives var='', which matches rows whose var is empty.
             return value == null ? null : value.Replace("'", "''");
         }
-    }
-
-    /// <summary>
-    /// 局部变量词典项
-    /// </summary>
-    public class LocalVarDictInfo
-    {
-        private int m_ID;
-
-        public int ID
-        {
-            get { return m_ID; }
-            set { m_ID = value; }
-        }
-
-        private string m_Name;
-
-        public string Name
-        {
-            get { return m_Name; }
-            set { m_Name = value; }
-        }
-
-        private string m_Var;
-
-        public string Var
-        {
-            get { return m_Var; }
-            set { m_Var = value; }
-        }
-
-        private string m_TheValue;
-
-        public string TheValue
-        {
-            get { return m_TheValue; }
-            set { m_TheValue = value; }
-        }
-
     }
 }

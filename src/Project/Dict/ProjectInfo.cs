@@ -97,5 +97,12 @@ namespace Informant.DataProvider.Project.Dict
                 m_IsUser = value;
             }
         }
+        private string m_NewToken;
+
+        public string NewToken
+        {
+            get { return m_NewToken; }
+            set { m_NewToken = value; }
+        }
     }
 }

@@ -17,7 +17,7 @@ namespace Informant.DataProvider.Project.Dict
     /// <summary>
     /// 工程信息词典类
     /// </summary>
-    public class ProjectInfoDictProvider
+    public partial class ProjectInfoDictProvider
     {
         /// <summary>
         /// 数据库操作者
@@ -41,7 +41,7 @@ namespace Informant.DataProvider.Project.Dict
         {
             // Both sides are uppercased, so the token match ignores case.
             string sql = string.Format("select * from projectinfodict where upper(token)='{0}'", Parser.PrepareParamater(token).ToUpper());
-            System.Data.DataTable dt = null;
+            global::System.Data.DataTable dt = null;
             // While a shared transaction is open, the read runs inside it so it sees rows written
             // earlier in that transaction; otherwise it runs on its own.
             if (DataBase.TRANSACTION == null)
@@ -61,7 +61,7 @@ namespace Informant.DataProvider.Project.Dict
             // lookup of "abc" where no row has that token but one row has newtoken "ABC" returns
             // that row.
             string sql2 = string.Format("select * from projectinfodict where upper(newtoken)='{0}'", Parser.PrepareParamater(token).ToUpper());
-            System.Data.DataTable dt2 = null;
+            global::System.Data.DataTable dt2 = null;
             if (DataBase.TRANSACTION == null)
             {
                 dt2 = DBHelper.DataTable(sql2);
@@ -276,7 +276,7 @@ namespace Informant.DataProvider.Project.Dict
         /// Stays null until the first cached lookup or UpdateCache, and is replaced whole each
         /// time. Insert, Update, Delete and Import leave it unchanged.
         /// </summary>
-        private System.Data.DataTable dtProjectInfoDictCache;
+        private global::System.Data.DataTable dtProjectInfoDictCache;
 
         /// <summary>
         /// 更新缓存
@@ -300,7 +300,7 @@ namespace Informant.DataProvider.Project.Dict
             if (dtProjectInfoDictCache != null)
             {
                 // This exact token match is used only when exactly one row has that token.
-                System.Data.DataRow[] rows = dtProjectInfoDictCache.Select("token='" + EscapeFilterValue(token) + "'");
+                global::System.Data.DataRow[] rows = dtProjectInfoDictCache.Select("token='" + EscapeFilterValue(token) + "'");
                 if (rows.Length == 1)
                 {
                     return Parser.ParseFromDataRow<ProjectInfo>(rows[0]);
@@ -322,64 +322,6 @@ namespace Informant.DataProvider.Project.Dict
             // Doubles single quotes so the value stays one literal in the Select filter. A null
             // value concatenates as empty and so matches empty tokens.
             return value == null ? null : value.Replace("'", "''");
-        }
-    }
-
-    /// <summary>
-    /// 工程信息词典项
-    /// </summary>
-    public class ProjectInfo
-    {
-        private int m_ID;
-
-        public int ID
-        {
-            get { return m_ID; }
-            set { m_ID = value; }
-        }
-
-        private string m_Name;
-
-        public string Name
-        {
-            get { return m_Name; }
-            set { m_Name = value; }
-        }
-
-        private string m_Token;
-
-        public string Token
-        {
-            get { return m_Token; }
-            set { m_Token = value; }
-        }
-
-        private string m_NewToken;
-
-        public string NewToken
-        {
-            get { return m_NewToken; }
-            set { m_NewToken = value; }
-        }
-
-        private string m_TheValue;
-
-        public string TheValue
-        {
-            get { return m_TheValue; }
-            set { m_TheValue = value; }
-        }
-
-        /// <summary>
-        /// Set for rows created through the isuser insert path or Import. Only these rows can be
-        /// removed by Delete, and only these are written with their name by Export.
-        /// </summary>
-        private bool m_IsUser;
-
-        public bool IsUser
-        {
-            get { return m_IsUser; }
-            set { m_IsUser = value; }
         }
     }
 

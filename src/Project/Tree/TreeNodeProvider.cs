@@ -25,7 +25,7 @@ namespace Informant.DataProvider.Project.Tree
     /// <summary>
     /// 节点提供者
     /// </summary>
-    public class TreeNodeProvider
+    public partial class TreeNodeProvider
     {
         /// <summary>
         /// Deletes the stored data of a document object inside the same transaction when a node
@@ -549,10 +549,10 @@ namespace Informant.DataProvider.Project.Tree
             int maxID = GetMaxID();
 
             //确定新建文件夹的树节点类型
-            int iTreeNodeTypeID = DataBase.Instance.TreeNodeTypeDictProvider.GetTreeNodeTypeIDByName("文件夹");
+            int iTreeNodeTypeID = System.DataBase.Instance.TreeNodeTypeDictProvider.GetTreeNodeTypeIDByName("文件夹");
 
             //确定树节点图片类型
-            int iImageID = DataBase.Instance.TreeNodeImageDictProvider.GetTreeNodeImageIDByName("文件夹关闭");
+            int iImageID = System.DataBase.Instance.TreeNodeImageDictProvider.GetTreeNodeImageIDByName("文件夹关闭");
 
             //获取下一个节点序号
             int iNextSeqNo = GetNextSeqNo( parentTreeNodeInfo.ID, forward );
@@ -601,10 +601,10 @@ namespace Informant.DataProvider.Project.Tree
             int maxID = GetMaxID(DataBase.TRANSACTION);
 
             //确定新建文件夹的树节点类型
-            int iTreeNodeTypeID = DataBase.Instance.TreeNodeTypeDictProvider.GetTreeNodeTypeIDByName("文件夹");
+            int iTreeNodeTypeID = System.DataBase.Instance.TreeNodeTypeDictProvider.GetTreeNodeTypeIDByName("文件夹");
 
             //确定树节点图片类型
-            int iImageID = DataBase.Instance.TreeNodeImageDictProvider.GetTreeNodeImageIDByName("文件夹关闭");
+            int iImageID = System.DataBase.Instance.TreeNodeImageDictProvider.GetTreeNodeImageIDByName("文件夹关闭");
 
             //获取下一个节点序号
             int iNextSeqNo = GetNextSeqNo(parentTreeNodeInfo.ID, forward,DataBase.TRANSACTION);
@@ -646,10 +646,10 @@ namespace Informant.DataProvider.Project.Tree
             int maxID = GetMaxID(trans);
 
             //确定新建文件夹的树节点类型
-            int iTreeNodeTypeID = DataBase.Instance.TreeNodeTypeDictProvider.GetTreeNodeTypeIDByName("文件夹");
+            int iTreeNodeTypeID = System.DataBase.Instance.TreeNodeTypeDictProvider.GetTreeNodeTypeIDByName("文件夹");
 
             //确定树节点图片类型
-            int iImageID = DataBase.Instance.TreeNodeImageDictProvider.GetTreeNodeImageIDByName("文件夹关闭");
+            int iImageID = System.DataBase.Instance.TreeNodeImageDictProvider.GetTreeNodeImageIDByName("文件夹关闭");
 
             //获取下一个节点序号
             int iNextSeqNo = GetNextSeqNo(parentTreeNodeInfo.ID, forward,trans);
@@ -691,10 +691,10 @@ namespace Informant.DataProvider.Project.Tree
             int maxID = GetMaxID();
 
             //确定新建文件夹的树节点类型
-            int iTreeNodeTypeID = DataBase.Instance.TreeNodeTypeDictProvider.GetTreeNodeTypeIDByName("文件夹");
+            int iTreeNodeTypeID = System.DataBase.Instance.TreeNodeTypeDictProvider.GetTreeNodeTypeIDByName("文件夹");
 
             //确定树节点图片类型
-            int iImageID = DataBase.Instance.TreeNodeImageDictProvider.GetTreeNodeImageIDByName("文件夹关闭");
+            int iImageID = System.DataBase.Instance.TreeNodeImageDictProvider.GetTreeNodeImageIDByName("文件夹关闭");
 
             //获取下一个节点序号
             int iNextSeqNo = GetNextSeqNo(0,true);
@@ -738,10 +738,10 @@ namespace Informant.DataProvider.Project.Tree
             int maxID = GetMaxID(DataBase.TRANSACTION);
 
             //确定新建文件夹的树节点类型
-            int iTreeNodeTypeID = DataBase.Instance.TreeNodeTypeDictProvider.GetTreeNodeTypeIDByName("文件夹");
+            int iTreeNodeTypeID = System.DataBase.Instance.TreeNodeTypeDictProvider.GetTreeNodeTypeIDByName("文件夹");
 
             //确定树节点图片类型
-            int iImageID = DataBase.Instance.TreeNodeImageDictProvider.GetTreeNodeImageIDByName("文件夹关闭");
+            int iImageID = System.DataBase.Instance.TreeNodeImageDictProvider.GetTreeNodeImageIDByName("文件夹关闭");
 
             //获取下一个节点序号
             int iNextSeqNo = GetNextSeqNo(0, true,DataBase.TRANSACTION);

@@ -40,34 +40,4 @@ namespace Informant.DataProvider.System.Dict
             return ret;
         }
     }
-    /// <summary>
-    /// Holder for one filetypedict row, filled by Parser.ParseFromDataRow in GetFileType.
-    /// </summary>
-    public class FileTypeDictInfo
-    {
-        private int m_ID;
-        private string m_Name;
-        private string m_Extension;
-        private bool m_Handler;
-        public int ID
-        {
-            get { return m_ID; }
-            set { m_ID = value; }
-        }
-        public string Name
-        {
-            get { return m_Name; }
-            set { m_Name = value; }
-        }
-        public string Extension
-        {
-            get { return m_Extension; }
-            set { m_Extension = value; }
-        }
-        public bool Handler
-        {
-            get { return m_Handler; }
-            set { m_Handler = value; }
-        }
-    }
 }

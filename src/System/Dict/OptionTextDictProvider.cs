@@ -101,37 +101,4 @@ namespace Informant.DataProvider.System.Dict
             return null;
         }
     }
-    public class OptionTextDictInfo
-    {
-        private int m_ID;
-        private string m_Name;
-        private string m_Var;
-        private string m_Text;
-        private bool m_IsUser;
-        public int ID
-        {
-            get { return m_ID; }
-            set { m_ID = value; }
-        }
-        public string Name
-        {
-            get { return m_Name; }
-            set { m_Name = value; }
-        }
-        public string Var
-        {
-            get { return m_Var; }
-            set { m_Var = value; }
-        }
-        public string Text
-        {
-            get { return m_Text; }
-            set { m_Text = value; }
-        }
-        public bool IsUser
-        {
-            get { return m_IsUser; }
-            set { m_IsUser = value; }
-        }
-    }
 }

@@ -108,42 +108,4 @@ namespace Informant.DataProvider.System.Dict
             return (value ?? string.Empty).Replace("'", "''");
         }
     }
-    /// <summary>
-    /// 模板库的基本信息
-    /// </summary>
-    public class TemplateDictInfo
-    {
-        /// <summary>
-        /// Filled by Parser.ParseFromDataRow from a templatedict row; the class only carries
-        /// values.
-        /// </summary>
-        private string m_TemplateUniqueID;
-        private string m_Name;
-        private string m_TemplateFile;
-        private DateTime m_ReleaseDate;
-
-        public string TemplateUniqueID
-        {
-            get { return m_TemplateUniqueID; }
-            set { m_TemplateUniqueID = value; }
-        }
-        
-        public string Name
-        {
-            get { return m_Name; }
-            set { m_Name = value; }
-        }
-
-        public string TemplateFile
-        {
-            get { return m_TemplateFile; }
-            set { m_TemplateFile = value; }
-        }
-
-        public DateTime ReleaseDate
-        {
-            get { return m_ReleaseDate; }
-            set { m_ReleaseDate = value; }
-        }
-    }
 }
