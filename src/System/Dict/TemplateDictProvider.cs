@@ -65,13 +65,13 @@ namespace Informant.DataProvider.System.Dict
             string strSql;
             if (Exists(uniqueID))
             {
-                // releaseDate is written as DateTime.ToString() text in the current culture and is
-                // not passed through Quote.
-                strSql = string.Format("update templatedict set name='{0}',releasedate='{1}',templatefile='{2}' where templateuniqueid='{3}'", Quote(name), releaseDate.ToString(), Quote(templateFile), Quote(uniqueID));
+                // releaseDate is written in the fixed yyyy-MM-dd HH:mm:ss form, so it reads back as
+                // a datetime in any culture.
+                strSql = string.Format("update templatedict set name='{0}',releasedate='{1}',templatefile='{2}' where templateuniqueid='{3}'", Quote(name), Parser.FormatDateTimeString(releaseDate), Quote(templateFile), Quote(uniqueID));
             }
             else
             {
-                strSql = string.Format("insert into templatedict(templateuniqueid,name,releasedate,templatefile) values('{0}','{1}','{2}','{3}')", Quote(uniqueID), Quote(name), releaseDate.ToString(), Quote(templateFile));
+                strSql = string.Format("insert into templatedict(templateuniqueid,name,releasedate,templatefile) values('{0}','{1}','{2}','{3}')", Quote(uniqueID), Quote(name), Parser.FormatDateTimeString(releaseDate), Quote(templateFile));
             }
             DataBase.DBHelper.ExecuteSql(strSql);
             // Reading the row back returns it as stored rather than echoing the arguments.
