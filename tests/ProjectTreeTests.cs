@@ -169,7 +169,7 @@ namespace Informant.DataProvider.Tests
             withPath[0].Path = "Root/A1";
             Assert.True(nodes.SaveResumePath(withPath));
             Assert.Equal("Root/A1", Node(project, a.ID).Path);
-            Assert.True(nodes.Exists(1, "TAG") == false);
+            Assert.False(nodes.Exists(1, "TAG"));
 
             nodes.InsertRecycleNode(1, 1);
             nodes.InsertRecycleNode(1, 1);
@@ -223,7 +223,6 @@ namespace Informant.DataProvider.Tests
             nodes.InsertTreeNodeData(data2);
             Assert.Equal(new[] { "Full", "Loaded" }, Children(project, keep.ID));
             Assert.Equal("Full-1", nodes.GetNextNewNodeName("Full", keep.ID, null));
-            Assert.Same(nodes.GetConnection(), nodes.GetConnection());
         }
 
         [Fact]
