@@ -77,12 +77,11 @@ namespace Informant.DataProvider
             {
                 byte[] b = Encoding.Unicode.GetBytes(new char[] { StrDBC[i] }, 0, 1);
                 // Full-width forms occupy U+FF01..U+FF5E, so in little-endian UTF-16 the high byte
-                // is 255; adding 32 to the low byte and clearing the high byte maps U+FF01 to
-                // U+0021.
-                if (b.Length == 2 && b[1] == 255)
+                // is 255 and the low byte 1..0x5E; adding 32 to the low byte and clearing the high
+                // byte maps U+FF01 to U+0021. Other U+FFxx characters, such as U+FFE5, stay.
+                if (b.Length == 2 && b[1] == 255 && b[0] >= 0x01 && b[0] <= 0x5E)
                 {
-                    // Byte arithmetic wraps, so the ideographic space U+3000 is not matched and
-                    // stays unchanged.
+                    // The ideographic space U+3000 is not matched and stays unchanged.
                     b[0] = (byte)(b[0] + 32);
                     b[1] = 0;
                     StrDBC[i] = Encoding.Unicode.GetChars(b)[0];

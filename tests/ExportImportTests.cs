@@ -65,6 +65,7 @@ namespace Informant.DataProvider.Tests
             Assert.Equal(0, tables.Tables["TreeNode"].Rows.Count);
             Assert.Single(tables.Tables["Tree"].Rows);
 
+            Files.Execute(source.ProjectFile, "update treenode set memo='two samples'");
             string file = Export(source);
             ExportImportProvider export = ExportImportProvider.CreateInstance(file);
             Assert.Equal(2, export.GetTreeNodeList(1).Rows.Count);
@@ -85,6 +86,7 @@ namespace Informant.DataProvider.Tests
             Assert.Equal(2, part.SeqNO);
             TNodeInfo importedDoc = Assert.Single(part.Nodes);
             Assert.Equal(doc.NodeName, importedDoc.NodeName);
+            Assert.Equal("two samples", importedDoc.Memo);
             ObjectDataInfo obj = target.ObjectProvider.GetObjectDataInfoByID(importedDoc.ObjectID);
             Assert.Equal(new byte[] { 1, 2 }, obj.Data);
             Assert.Equal(8, obj.UserID);
@@ -114,6 +116,13 @@ namespace Informant.DataProvider.Tests
             Assert.Equal(new byte[] { 7 }, target.ObjectAttachProvider.GetAttach(targetDoc.ObjectID, 1, 2, 1).Data);
             Assert.Single(target.RawObjectProvider.GetRawObjectList().Rows);
             Assert.Equal(2, target.TreeNodeProvider.GetTreeNodeList(1, false).Rows.Count);
+
+            // A folder whose name differs only in case takes the imported folder's nodes.
+            DataBase other = Files.NewProject();
+            TreeNodeInfo upper = other.TreeNodeProvider.CreateNewRootFolder(1, "PART");
+            Assert.Empty(export.Import(Roots(export.GetTreeNodeList(1)), other, 1, 0, false));
+            DataRow moved = (DataRow)Assert.Single(other.TreeNodeProvider.GetTreeNodeListByParentID(upper.ID).Rows);
+            Assert.Equal(doc.NodeName, moved["NodeName"]);
         }
 
         [Fact]
@@ -137,7 +146,9 @@ namespace Informant.DataProvider.Tests
             DataBase old = DataBase.CreateInstance(file);
             string log;
             Assert.True(old.UpgradeDataBase(out log));
-            Assert.Contains("NewToken", log);
+            Assert.Equal(9, log.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries).Length);
+            Assert.StartsWith("升级工程库文件：" + file + "；添加ObjectAttach表。\r\n", log);
+            Assert.EndsWith("NewToken字段。\r\n", log);
             Assert.Equal(2L, Files.Scalar(file, "select count(*) from sqlite_master where name in ('ObjectAttach','RawObject')"));
             Assert.Equal("XM-DWGCMC", old.ProjectInfoDictProvider.GetProjectInfoByToken("XM2").NewToken);
             Assert.Equal("Old unit", old.ProjectName);

@@ -52,6 +52,7 @@ namespace Informant.DataProvider.Tests
         {
             Assert.Equal("AB1!(x)", Parser.SBC2DBC("ＡＢ１！（ｘ）"));
             Assert.Equal("\u3000中-", Parser.SBC2DBC("\u3000中-"));
+            Assert.Equal("单价:50￥", Parser.SBC2DBC("单价：５０￥"));
         }
 
         [Fact]

@@ -236,6 +236,7 @@ namespace Informant.DataProvider.Tests
             TreeNodeInfo foundations = dragged["Foundations"];
             Assert.Equal(new[] { "Excavation check", "Site diary" }, Children(project, foundations.ID));
             Assert.Equal("TPL-A", dragged["Site diary"].TemplateUniqueID);
+            Assert.Equal("P;Q", dragged["Excavation check"].BHSet);
 
             TreeNodeInfo check = dragged["Excavation check"];
             Template.TemplateDataInfo checkTemplate = library.TemplateDataProvider.GetTemplate(check.TemplateID);
@@ -258,7 +259,12 @@ namespace Informant.DataProvider.Tests
             Assert.True(obj1.IsPartSummary);
             Assert.Equal(5, obj1.UserID);
             Assert.Equal(2, obj1.ObjectStatusID);
-            Assert.False(project.ObjectProvider.GetObjectDataInfoByID(doc2.ObjectID).IsPartSummary);
+            // The older form keeps what the template and its node carry, as the full form does.
+            ObjectDataInfo obj2 = project.ObjectProvider.GetObjectDataInfoByID(doc2.ObjectID);
+            Assert.False(obj2.IsPartSummary);
+            Assert.Equal(1, obj2.Cat4ID);
+            Assert.True(obj2.Is50300);
+            Assert.Equal("Excavation check", doc2.Memo);
 
             TreeNodeInfo diary = dragged["Site diary"];
             Template.TemplateDataInfo diaryTemplate = library.TemplateDataProvider.GetTemplate(diary.TemplateID);
@@ -267,6 +273,7 @@ namespace Informant.DataProvider.Tests
             Assert.Equal(new[] { "Diary-1", "Diary-2", "Diary-3", "Diary-4" }, Children(project, diary.ID));
             Assert.Equal(4, batch[0].ImageID);
             Assert.Equal(2, batch2.Count);
+            Assert.Equal("Site diary", batch2[0].Memo);
         }
 
         [Fact]
@@ -328,13 +335,16 @@ namespace Informant.DataProvider.Tests
             TreeNodeInfo named = nodes.Rename(project.InsertUserDocument(root, data, 5, 2, false).ID, "Doc-3");
             Assert.Equal("Doc-1", project.CopyDocument(named, 1).NodeName);
 
+            TreeNodeInfo scan = nodes.InsertTreeNode(1, root.ID, 9, 1, 1, "Scan", null, 0, 0, null, null, null, "scanned 2021");
             TNodeInfo tree = new TNodeInfo(Node(project, root.ID));
             tree.Nodes.Add(new TNodeInfo(Node(project, user.ID)));
+            tree.Nodes.Add(new TNodeInfo(Node(project, scan.ID)));
             List<TNodeInfo> copied = project.Copy(new List<TNodeInfo> { tree }, target, 4);
             Assert.Single(copied);
             Assert.Equal("Root", copied[0].NodeName);
             Assert.Equal(target.ID, copied[0].ParentID);
-            Assert.Equal(new[] { "user-Photo-1" }, Children(project, copied[0].ID));
+            Assert.Equal(new[] { "user-Photo-1", "Scan" }, Children(project, copied[0].ID));
+            Assert.Equal("scanned 2021", Node(project, copied[0].Nodes[1].ID).Memo);
             TreeNodeInfo copiedDoc = copied[0].Nodes[0];
             Assert.NotEqual(user.ObjectID, copiedDoc.ObjectID);
             Assert.Equal(new byte[] { 8 }, project.ObjectAttachProvider.GetAttach(copiedDoc.ObjectID, 2, 3, 1).Data);

@@ -66,7 +66,7 @@ namespace Informant.DataProvider.Project
             MYDBTransaction sqlTran = m_DB.Connection.BeginTransaction();
             try
             {
-                ObjectDataInfo objData = ObjectProvider.InsertObject(templateData, IsPartSummary,userID,sqlTran);
+                ObjectDataInfo objData = ObjectProvider.InsertObject(templateData, null, 0, IsPartSummary, userID, sqlTran);
                 if (objData == null)
                 {
                     sqlTran.Rollback();
@@ -83,7 +83,7 @@ namespace Informant.DataProvider.Project
                     n++;
                     nodeName = docName + "-" + n.ToString();
                 }
-                TreeNodeInfo docNodeInfo = TreeNodeProvider.InsertDocumentTreeNode(templateNodeInfo, true, nodeName, objData.ID, sqlTran);
+                TreeNodeInfo docNodeInfo = TreeNodeProvider.InsertDocumentTreeNode(templateNodeInfo, templateNodeInfo.ID, true, nodeName, objData.ID, sqlTran);
                 if (docNodeInfo != null)
                 {
                     sqlTran.Commit();
@@ -132,7 +132,7 @@ namespace Informant.DataProvider.Project
                 int n = 1;
                 for (int i = 1; i <= count; i++)
                 {
-                    ObjectDataInfo objData = ObjectProvider.InsertObject(templateData, IsPartSummary, userID, sqlTran);
+                    ObjectDataInfo objData = ObjectProvider.InsertObject(templateData, null, 0, IsPartSummary, userID, sqlTran);
                     if (objData == null)
                     {
                         result.Clear();
@@ -144,7 +144,7 @@ namespace Informant.DataProvider.Project
                         n++;
                         nodeName = docName + "-" + n.ToString();
                     }
-                    TreeNodeInfo docNodeInfo = TreeNodeProvider.InsertDocumentTreeNode(templateNodeInfo, true, nodeName, objData.ID, sqlTran);
+                    TreeNodeInfo docNodeInfo = TreeNodeProvider.InsertDocumentTreeNode(templateNodeInfo, templateNodeInfo.ID, true, nodeName, objData.ID, sqlTran);
                     if (docNodeInfo != null)
                     {
                         result.Add(docNodeInfo);

@@ -850,9 +850,9 @@ namespace Informant.DataProvider.Project
         /// <summary>
         /// Brings an older project file up to the current schema, one independent step at a time,
         /// without a transaction. Each step first checks whether its table or column exists, so
-        /// running it again changes nothing. log stays null when nothing was added. Each step
-        /// overwrites log, so only the last step's message is returned. It always returns true, and
-        /// an exception from ExecuteSql propagates to the caller.
+        /// running it again changes nothing. log stays null when nothing was added; each step adds
+        /// its own line to it. It always returns true, and an exception from ExecuteSql propagates
+        /// to the caller.
         /// </summary>
         public bool UpgradeDataBase(out string log)
         {
@@ -865,7 +865,7 @@ namespace Informant.DataProvider.Project
                 // The primary key allows at most one attachment per object, sheet, row and column.
                 sqlstr = "create table ObjectAttach (ObjectID integer not null,Col integer not null,Row integer not null,Sheet integer not null,TypeID integer not null,Data blob,Primary Key(ObjectID, Col, Row, Sheet))";
                 m_DB.ExecuteSql(sqlstr);
-                log = "升级工程库文件：" + this.ProjectFile + "；添加ObjectAttach表。\r\n";
+                log += "升级工程库文件：" + this.ProjectFile + "；添加ObjectAttach表。\r\n";
             }
 
             sqlstr = "select count(*) from mydb_master where type='table' and name='RawObject'";
@@ -875,7 +875,7 @@ namespace Informant.DataProvider.Project
                 // Keyed by ID and Sheet, so each ID holds at most one row per sheet.
                 sqlstr = "create table RawObject(ID integer not null,Sheet integer not null,ObjectID integer not null,TemplateID integer not null, Primary Key(ID,Sheet))";
                 m_DB.ExecuteSql(sqlstr);
-                log = "升级工程库文件：" + this.ProjectFile + "；添加RawObject表。\r\n";
+                log += "升级工程库文件：" + this.ProjectFile + "；添加RawObject表。\r\n";
             }
 
             // Columns are probed by selecting them for id=0. Any exception from the probe is taken
@@ -887,7 +887,7 @@ namespace Informant.DataProvider.Project
             catch
             {
                 m_DB.ExecuteSql("alter table TreeNode add column BHSet varchar(256)");
-                log = "升级工程库文件：" + this.ProjectFile + "；修改TreeNode表，增加BHSet字段。\r\n";
+                log += "升级工程库文件：" + this.ProjectFile + "；修改TreeNode表，增加BHSet字段。\r\n";
             }
 
             try
@@ -897,7 +897,7 @@ namespace Informant.DataProvider.Project
             catch
             {
                 m_DB.ExecuteSql("alter table TreeNode add column Memo varchar(1024)");
-                log = "升级工程库文件：" + this.ProjectFile + "；修改TreeNode表，增加Memo字段。\r\n";
+                log += "升级工程库文件：" + this.ProjectFile + "；修改TreeNode表，增加Memo字段。\r\n";
             }
 
             try
@@ -907,7 +907,7 @@ namespace Informant.DataProvider.Project
             catch
             {
                 m_DB.ExecuteSql("alter table Object add column Is50300 bit");
-                log = "升级工程库文件：" + this.ProjectFile + "；修改Object表，增加Is50300字段。";
+                log += "升级工程库文件：" + this.ProjectFile + "；修改Object表，增加Is50300字段。\r\n";
             }
 
             try
@@ -917,7 +917,7 @@ namespace Informant.DataProvider.Project
             catch
             {
                 m_DB.ExecuteSql("alter table Object add column Cat4ID integer");
-                log = "升级工程库文件：" + this.ProjectFile + "；修改Object表，增加Cat4ID字段。";
+                log += "升级工程库文件：" + this.ProjectFile + "；修改Object表，增加Cat4ID字段。\r\n";
             }
 
             try
@@ -927,7 +927,7 @@ namespace Informant.DataProvider.Project
             catch
             {
                 m_DB.ExecuteSql("alter table Object add column Cat3Token varchar(64)");
-                log = "升级工程库文件：" + this.ProjectFile + "；修改Object表，增加Cat3Token字段。";
+                log += "升级工程库文件：" + this.ProjectFile + "；修改Object表，增加Cat3Token字段。\r\n";
             }
 
             try
@@ -937,7 +937,7 @@ namespace Informant.DataProvider.Project
             catch
             {
                 m_DB.ExecuteSql("alter table Object add column S_Flag integer");
-                log = "升级工程库文件：" + this.ProjectFile + "；修改Object表，增加S_Flag字段。";
+                log += "升级工程库文件：" + this.ProjectFile + "；修改Object表，增加S_Flag字段。\r\n";
             }
 
             try
@@ -1017,7 +1017,7 @@ namespace Informant.DataProvider.Project
                 m_DB.ExecuteSql("insert into ProjectInfoDict(name,newtoken) values('项目部:施工员','XMB-SGY')");
                 m_DB.ExecuteSql("insert into ProjectInfoDict(name,newtoken) values('分包单位:法人(代表)','FB-FR')");
                 m_DB.ExecuteSql("insert into ProjectInfoDict(name,newtoken) values('分包单位:(专业)质量检查员','FB-ZLJCY')");
-                log = "升级工程库文件：" + this.ProjectFile + "；修改ProjectInfoDict表，增加NewToken字段。";
+                log += "升级工程库文件：" + this.ProjectFile + "；修改ProjectInfoDict表，增加NewToken字段。\r\n";
             }
 
             return true;

@@ -1,7 +1,6 @@
 /*
  * Copies an existing tree node into a node that can also hold child nodes, so a tree can be built
- * in memory. The constructor copies every base property except Memo and Is50300, which stay at
- * their defaults.
+ * in memory. The constructor copies every base property.
  */
 using System.Collections.Generic;
 
@@ -17,6 +16,8 @@ namespace Informant.DataProvider.Project
             Cat3ID = nodeInfo.Cat3ID;
             ID = nodeInfo.ID;
             ImageID = nodeInfo.ImageID;
+            Is50300 = nodeInfo.Is50300;
+            Memo = nodeInfo.Memo;
             NodeName = nodeInfo.NodeName;
             NodeTag = nodeInfo.NodeTag;
             ObjectID = nodeInfo.ObjectID;

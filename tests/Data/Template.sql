@@ -10,11 +10,11 @@ create table SummarySettings (ID integer primary key autoincrement, Name text, V
 
 insert into TemplateInfo values('TPL-A','Sample library','2020-05-01 08:30:00');
 insert into Tree(ID,Name,TypeID) values(1,'Records',1);
-insert into TreeNode(ID,TreeID,ParentID,SeqNO,TreeNodeTypeID,ImageID,NodeName,TemplateID,NodeTag) values
-  (1,1,0,1,1,1,'Foundations',null,'F'),
-  (2,1,1,1,7,2,'Excavation check',1,null),
-  (3,1,1,2,2,3,'Site diary',2,null),
-  (4,1,0,99999999,4,1,'Recycle',null,null);
+insert into TreeNode(ID,TreeID,ParentID,SeqNO,TreeNodeTypeID,ImageID,NodeName,TemplateID,NodeTag,BHSet) values
+  (1,1,0,1,1,1,'Foundations',null,'F',null),
+  (2,1,1,1,7,2,'Excavation check',1,null,'P;Q'),
+  (3,1,1,2,2,3,'Site diary',2,null,'A1;A2'),
+  (4,1,0,99999999,4,1,'Recycle',null,null,null);
 insert into Template(ID,Name,ObjectTypeID,FileTypeID,Serial,CategoryID,Cat1ID,Cat2ID,Cat3ID,Cat4ID,ObjectStatusID,Data,Inc,Is50300) values
   (1,'Excavation check',1,1,'010101',2,1,1,1,1,0,zeroblob(1200),X'0A0B',1),
   (2,'Site diary',1,3,'SG-01',2,1,2,2,0,0,X'010203',null,0);

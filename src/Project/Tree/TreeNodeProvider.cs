@@ -283,10 +283,10 @@ namespace Informant.DataProvider.Project.Tree
         /// </summary>
         internal TreeNodeInfo GetTreeNodeInfoByName(int parentID, string strName, MYDBTransaction trans)
         {
-            // Matches the exact stored name under the parent in any tree, without the SBC2DBC
-            // conversion or uppercasing that Exists uses; when several siblings match, the first
-            // row returned is used.
-            string strSql = string.Format("select a.*,b.Cat1ID,b.Cat2ID,b.Cat3ID,b.Is50300 from treenode a left join object b on a.objectid=b.id where a.parentid={0} and a.nodename='{1}'", parentID, PrepareText(strName));
+            // Matches the name under the parent in any tree the way Exists does with matchWholeWord,
+            // through SBC2DBC and upper case; when several siblings match, the first row returned
+            // is used.
+            string strSql = string.Format("select a.*,b.Cat1ID,b.Cat2ID,b.Cat3ID,b.Is50300 from treenode a left join object b on a.objectid=b.id where a.parentid={0} and upper(a.nodename)='{1}'", parentID, Parser.SBC2DBC(PrepareText(strName)).ToUpper());
 
             DataTable dt = DBHelper.DataTable(strSql, trans);
 
@@ -1439,6 +1439,7 @@ namespace Informant.DataProvider.Project.Tree
                     newrow["Path"] = info.Path;
                     newrow["NodeTag"] = info.NodeTag;
                     newrow["Memo"] = info.Memo;
+                    newrow["BHSet"] = info.BHSet;
                     dt.Rows.Add(newrow);
                 }
 

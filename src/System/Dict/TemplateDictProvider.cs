@@ -65,8 +65,8 @@ namespace Informant.DataProvider.System.Dict
             string strSql;
             if (Exists(uniqueID))
             {
-                // releaseDate is written in the fixed yyyy-MM-dd HH:mm:ss form, so it reads back as
-                // a datetime in any culture.
+                // releaseDate is written in the yyyy-MM-dd HH:mm:ss pattern, whose ':' is the
+                // culture's time separator, so it reads back as a datetime where that is ':'.
                 strSql = string.Format("update templatedict set name='{0}',releasedate='{1}',templatefile='{2}' where templateuniqueid='{3}'", Quote(name), Parser.FormatDateTimeString(releaseDate), Quote(templateFile), Quote(uniqueID));
             }
             else
