@@ -191,6 +191,10 @@ namespace Informant.DataProvider.Tests
             Project.Dict.ProjectInfo imported = other.ProjectInfoDictProvider.GetProjectInfoByToken("U-1");
             Assert.True(imported.IsUser);
             Assert.Equal("x", imported.TheValue);
+            // A short line fails the import, which rolls back and says so.
+            File.WriteAllLines(file, new[] { "U2,y,新,U-2", "U3,z" });
+            Assert.Throws<IndexOutOfRangeException>(() => other.ProjectInfoDictProvider.Import(file));
+            Assert.Null(other.ProjectInfoDictProvider.GetProjectInfoByToken("U-2"));
         }
 
         [Fact]

@@ -86,6 +86,9 @@ namespace Informant.DataProvider.Tests
             more.Rows.Add(null, "Drawings", 2L);
             trees.InsertTreeData(more);
             Assert.Equal(2, trees.GetTreeList(2).Rows.Count);
+            // A full-width apostrophe becomes a plain one, which must still be escaped.
+            trees.InsertTree("O＇Neil", 2);
+            Assert.True(trees.Exists("o'neil", 2));
         }
 
         [Fact]
@@ -117,6 +120,7 @@ namespace Informant.DataProvider.Tests
             TreeNodeInfo inT = nodes.CreateNewFolderT(root, null, true);
             TreeNodeInfo rootT = nodes.CreateNewRootFolderT(1, null);
             Assert.True(nodes.ExistsT(1, root.ID, "新建文件夹-1", true));
+            Assert.False(nodes.ExistsT(1, root.ID, "新建＇", false));
             Assert.Equal("新建文件夹-2", nodes.GetNextNewNodeNameT("新建文件夹", root.ID));
             project.Commit();
             project.EndTransaction();
@@ -141,6 +145,12 @@ namespace Informant.DataProvider.Tests
             TreeNodeInfo c = nodes.CreateNewFolder(root, "C", true);
 
             Assert.Equal("A'1", nodes.Rename(a.ID, "A'1").NodeName);
+            Assert.True(nodes.Exists(1, root.ID, "a＇1", true));
+            Assert.True(nodes.Exists(1, root.ID, "＇1", false));
+            Assert.Equal("A＇1-1", nodes.GetNextNewNodeName("A＇1", root.ID, null));
+            Assert.Equal("A'2", nodes.Rename(a.ID, "A＇2").NodeName);
+            Assert.Equal("B'2", nodes.RenameBatch(new Dictionary<int, RenameItem> { { b.ID, new RenameItem(b.ID, "B＇2", 2, 1) } }, Ignore, Ignore, Ignore)[b.ID].NodeName);
+            Assert.Equal("C'2", nodes.RenameBatch(new Dictionary<int, string> { { c.ID, "C＇2" } }, Ignore, Ignore, Ignore)[c.ID].NodeName);
             Dictionary<int, TreeNodeInfo> renamed = nodes.RenameBatch(new Dictionary<int, RenameItem> { { b.ID, new RenameItem(b.ID, "B1", 7, 1) } }, Ignore, Ignore, Ignore);
             Assert.Equal(7, renamed[b.ID].SeqNO);
             Dictionary<int, TreeNodeInfo> byName = nodes.RenameBatch(new Dictionary<int, string> { { c.ID, "C1" }, { a.ID, "A1" } }, Ignore, Ignore, Ignore);
@@ -349,6 +359,12 @@ namespace Informant.DataProvider.Tests
             Assert.NotEqual(user.ObjectID, copiedDoc.ObjectID);
             Assert.Equal(new byte[] { 8 }, project.ObjectAttachProvider.GetAttach(copiedDoc.ObjectID, 2, 3, 1).Data);
             Assert.Equal("Root-1", project.Copy(new List<TNodeInfo> { new TNodeInfo(Node(project, root.ID)) }, target, 4)[0].NodeName);
+            // A node deleted after it was picked up fails the copy part-way: nothing is kept or returned.
+            TNodeInfo deleted = new TNodeInfo(Node(project, named.ID));
+            Assert.True(nodes.DeleteTreeNodeBatch(new List<TreeNodeInfo> { Node(project, named.ID) }));
+            Assert.Empty(project.Copy(new List<TNodeInfo> { new TNodeInfo(Node(project, scan.ID)), deleted }, target, 4));
+            Assert.Equal(new[] { "Root", "Root-1" }, Children(project, target.ID));
+            Assert.Equal("user-O＇Neil-1", project.InsertUserDocument(root, new ObjectDataInfo { Name = "O＇Neil", FileTypeID = 3, Data = new byte[] { 1 } }, 5, 2, false).NodeName);
         }
 
         [Fact]

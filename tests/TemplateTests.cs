@@ -120,6 +120,15 @@ namespace Informant.DataProvider.Tests
             Assert.Equal("Concrete pour", library.TemplateDataProvider.GetTemplate(3).Name);
             Assert.Equal("Excavation check v2", library.TemplateDataProvider.GetTemplate(1).Name);
             Assert.Equal("01", library.TreeNodeProvider.GetTreeNodeList(1, true).Rows[1]["BHSet"]);
+
+            // A library with Cat4ID but not yet Is50300 takes the twelve-column forms too.
+            string half = Files.FromSql("Template.sql");
+            Files.Execute(half, "create table t2 as select ID,Name,ObjectTypeID,FileTypeID,Serial,CategoryID,Cat1ID,Cat2ID,Cat3ID,Cat4ID,ObjectStatusID,Data,Inc from template;"
+                + "drop table template; alter table t2 rename to template;");
+            DataBase.CreateInstance(half).Upgrade(Package.CreateInstance(Files.FromSql("Package.sql")));
+            library = DataBase.CreateInstance(half);
+            Assert.Equal("Concrete pour", library.TemplateDataProvider.GetTemplate(3).Name);
+            Assert.Equal(new byte[] { 1, 2 }, library.TemplateDataProvider.GetTemplate(1).Data);
         }
 
         internal static string[] Names(DataTable nodes)

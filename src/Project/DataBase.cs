@@ -1032,7 +1032,7 @@ namespace Informant.DataProvider.Project
         public List<TNodeInfo> Copy(List<TNodeInfo> fromNodes, TreeNodeInfo toNode, int userid)
         {
             // Runs the recursive copy below in one transaction. Any exception is caught, rolled
-            // back and not rethrown, and lstNewNodesInfo is returned as it stood at that point.
+            // back and not rethrown, and an empty list is returned.
             List<TNodeInfo> lstNewNodesInfo = new List<TNodeInfo>();
             m_DB.Connection.Open();
             MYDBTransaction tran = m_DB.Connection.BeginTransaction();
@@ -1044,6 +1044,7 @@ namespace Informant.DataProvider.Project
             catch
             {
                 tran.Rollback();
+                lstNewNodesInfo.Clear();
             }
             finally
             {

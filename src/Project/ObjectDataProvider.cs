@@ -309,7 +309,7 @@ namespace Informant.DataProvider.Project
         internal bool SaveObjectData(int objID, byte[] data, MYDBTransaction trans)
         {
             string strSQL = string.Format("select * from object where id={0}", objID);
-            DataTable table = DBHelper.DataTable(strSQL);
+            DataTable table = DBHelper.DataTable(strSQL, trans);
 
             if (table.Rows.Count == 1)
             {

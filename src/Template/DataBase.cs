@@ -394,12 +394,12 @@ namespace Informant.DataProvider.Template
                             cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["Cat1ID"]));
                             cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["Cat2ID"]));
                             cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["Cat3ID"]));
-                            if(contCat4ID)
+                            if(contCat4ID && contIs50300)
                                 cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["Cat4ID"]));
                             cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["ObjectStatusID"]));
                             cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Binary, dr["Data"]));
                             cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Binary, dr["Inc"]));
-                            if (contIs50300)
+                            if (contCat4ID && contIs50300)
                                 cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Boolean, dr["Is50300"]));
                             cmd.ExecuteNonQuery();
                         }
@@ -416,12 +416,12 @@ namespace Informant.DataProvider.Template
                             cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["Cat1ID"]));
                             cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["Cat2ID"]));
                             cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["Cat3ID"]));
-                            if (contCat4ID)
+                            if (contCat4ID && contIs50300)
                                 cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["Cat4ID"]));
                             cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Int64, dr["ObjectStatusID"]));
                             cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Binary, dr["Data"]));
                             cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Binary, dr["Inc"]));
-                            if (contIs50300)
+                            if (contCat4ID && contIs50300)
                                 cmd.Parameters.Add(new MYDBParameter(global::System.Data.DbType.Boolean, dr["Is50300"]));
                             // ID goes last, binding the where id=? placeholder after all the set
                             // values.

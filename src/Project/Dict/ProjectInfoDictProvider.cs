@@ -257,9 +257,10 @@ namespace Informant.DataProvider.Project.Dict
             }
             catch
             {
-                // Rolls back and swallows the exception, so a failed import returns normally with
-                // no rows changed.
+                // Rolls back and rethrows, so a failed import changes no rows and the caller
+                // sees the error.
                 tran.Rollback();
+                throw;
             }
             finally
             {

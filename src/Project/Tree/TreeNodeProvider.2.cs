@@ -65,7 +65,7 @@ namespace Informant.DataProvider.Project.Tree
                     // The three handlers are called without null checks, so callers must supply
                     // all of them.
                     onUpdating(null, null);
-                    string sql = string.Format("update treenode set nodename='{0}' where id={1}", Parser.SBC2DBC(Parser.PrepareParamater(dataList[id])), id);
+                    string sql = string.Format("update treenode set nodename='{0}' where id={1}", Parser.PrepareParamater(Parser.SBC2DBC(dataList[id])), id);
                     DBHelper.ExecuteSqlWithTransaction(sql, trans);
                     TreeNodeInfo newData = GetTreeNodeInfoByID(id, trans);
                     if (newData != null) 

@@ -286,7 +286,7 @@ namespace Informant.DataProvider.Project.Tree
             // Matches the name under the parent in any tree the way Exists does with matchWholeWord,
             // through SBC2DBC and upper case; when several siblings match, the first row returned
             // is used.
-            string strSql = string.Format("select a.*,b.Cat1ID,b.Cat2ID,b.Cat3ID,b.Is50300 from treenode a left join object b on a.objectid=b.id where a.parentid={0} and upper(a.nodename)='{1}'", parentID, Parser.SBC2DBC(PrepareText(strName)).ToUpper());
+            string strSql = string.Format("select a.*,b.Cat1ID,b.Cat2ID,b.Cat3ID,b.Is50300 from treenode a left join object b on a.objectid=b.id where a.parentid={0} and upper(a.nodename)='{1}'", parentID, PrepareText(Parser.SBC2DBC(strName)).ToUpper());
 
             DataTable dt = DBHelper.DataTable(strSql, trans);
 
@@ -445,12 +445,12 @@ namespace Informant.DataProvider.Project.Tree
             if (matchWholeWord)
             {
                  strSql = string.Format("select count(id) from treenode where treeid={0} and parentid={1} and upper(nodename)='{2}'", 
-                            iTreeID, id, Parser.SBC2DBC(Parser.PrepareParamater(nodeName)).ToUpper());
+                            iTreeID, id, Parser.PrepareParamater(Parser.SBC2DBC(nodeName)).ToUpper());
             }
             else
             {
                  strSql = string.Format("select count(id) from treenode where treeid={0} and parentid={1} and nodename like '%{2}'",
-                            iTreeID, id, Parser.SBC2DBC(Parser.PrepareParamater(nodeName)));
+                            iTreeID, id, Parser.PrepareParamater(Parser.SBC2DBC(nodeName)));
             }
 
             int count = Convert.ToInt32(this.DBHelper.ExecuteScalar(strSql));
@@ -467,12 +467,12 @@ namespace Informant.DataProvider.Project.Tree
             if (matchWholeWord)
             {
                 strSql = string.Format("select count(id) from treenode where treeid={0} and parentid={1} and upper(nodename)='{2}'",
-                           iTreeID, id, Parser.SBC2DBC(Parser.PrepareParamater(nodeName)).ToUpper());
+                           iTreeID, id, Parser.PrepareParamater(Parser.SBC2DBC(nodeName)).ToUpper());
             }
             else
             {
                 strSql = string.Format("select count(id) from treenode where treeid={0} and parentid={1} and nodename like '%{2}'",
-                           iTreeID, id, Parser.SBC2DBC(Parser.PrepareParamater(nodeName)));
+                           iTreeID, id, Parser.PrepareParamater(Parser.SBC2DBC(nodeName)));
             }
 
             int count = Convert.ToInt32(this.DBHelper.ExecuteScalar(strSql, DataBase.TRANSACTION));
@@ -513,12 +513,12 @@ namespace Informant.DataProvider.Project.Tree
             if (matchWholeWord)
             {
                  strSql = string.Format("select count(id) from treenode where treeid={0} and parentid={1} and upper(nodename)='{2}'", 
-                            iTreeID, id, Parser.SBC2DBC(Parser.PrepareParamater(nodeName)).ToUpper());
+                            iTreeID, id, Parser.PrepareParamater(Parser.SBC2DBC(nodeName)).ToUpper());
             }
             else
             {
                  strSql = string.Format("select count(id) from treenode where treeid={0} and parentid={1} and nodename like '%{2}'", 
-                            iTreeID, id, Parser.SBC2DBC(Parser.PrepareParamater(nodeName)));
+                            iTreeID, id, Parser.PrepareParamater(Parser.SBC2DBC(nodeName)));
             }
 
 
@@ -771,10 +771,10 @@ namespace Informant.DataProvider.Project.Tree
         /// <returns></returns>
         public TreeNodeInfo Rename(int id, string newName)
         {
-            // The new name passes through Parser.PrepareParamater and then Parser.SBC2DBC before
+            // The new name passes through Parser.SBC2DBC and then Parser.PrepareParamater before
             // it is stored, and no duplicate check is made. The node is read back, so the caller
             // gets the stored values, or null if no node has this id.
-            string strSql = string.Format("update treenode set nodename='{0}' where id={1}", Parser.SBC2DBC(Parser.PrepareParamater(newName)), id);
+            string strSql = string.Format("update treenode set nodename='{0}' where id={1}", Parser.PrepareParamater(Parser.SBC2DBC(newName)), id);
 
             this.DBHelper.ExecuteSql(strSql);
 
@@ -812,7 +812,7 @@ namespace Informant.DataProvider.Project.Tree
                     // Each item sets both the name and the seqno, so a single batch can rename and
                     // reorder siblings.
                     string strSql = string.Format("update treenode set nodename='{0}',seqno={1} where id={2}",
-                        Parser.SBC2DBC(Parser.PrepareParamater(dataList[key].NodeName)), dataList[key].SeqNO, key);
+                        Parser.PrepareParamater(Parser.SBC2DBC(dataList[key].NodeName)), dataList[key].SeqNO, key);
 
                     m_DB.ExecuteSqlWithTransaction(strSql, trans);
 

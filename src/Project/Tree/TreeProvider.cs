@@ -28,7 +28,7 @@ namespace Informant.DataProvider.Project.Tree
             // Both the column and the prepared name are upper-cased, so Abc and ABC count as one
             // tree within a typeid. The same name under another typeid does not count.
             string Sql = string.Format("select count(id) from tree where upper(name)='{0}' and typeid={1}",
-                    Parser.SBC2DBC(Parser.PrepareParamater(treeName)).ToUpper(), treeTypeID);
+                    Parser.PrepareParamater(Parser.SBC2DBC(treeName)).ToUpper(), treeTypeID);
             int ret = Convert.ToInt32(DBHelper.ExecuteScalar(Sql));
             return ret > 0;
         }
@@ -39,7 +39,7 @@ namespace Informant.DataProvider.Project.Tree
             if (!Exists(treeName, treeTypeID))
             {
                 string Sql = string.Format("insert into tree(name,typeid) values('{0}',{1})",
-                    Parser.SBC2DBC(Parser.PrepareParamater(treeName)), treeTypeID);
+                    Parser.PrepareParamater(Parser.SBC2DBC(treeName)), treeTypeID);
                 DBHelper.ExecuteSql(Sql);
             }
         }
