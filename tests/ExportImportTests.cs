@@ -56,7 +56,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P13_MovesNodesIntoAnotherProject()
+        public void MovesNodesIntoAnotherProject()
         {
             TreeNodeInfo folder, doc;
             DataBase source = Source(out folder, out doc);
@@ -95,7 +95,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P13_ImportWithRewriteGivesAnExistingNodeTheImportedData()
+        public void ImportWithRewriteGivesAnExistingNodeTheImportedData()
         {
             TreeNodeInfo folder, doc;
             string file = Export(Source(out folder, out doc));
@@ -126,7 +126,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P13_AnExportThatFailsPartWayLeavesNoTable()
+        public void AnExportThatFailsPartWayLeavesNoTable()
         {
             TreeNodeInfo folder, doc;
             DataBase source = Source(out folder, out doc);
@@ -140,7 +140,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P14_BringsAnOlderProjectFileUpToDate()
+        public void BringsAnOlderProjectFileUpToDate()
         {
             string file = Files.FromSql("OldProject.sql");
             DataBase old = DataBase.CreateInstance(file);

@@ -19,7 +19,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P7_ObjectData()
+        public void ObjectData()
         {
             DataBase project = Files.NewProject();
             project.ProjectProvider.NewProject("P");
@@ -66,7 +66,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P7_SaveObjectDataRefusesShortCellDataAndKeepsTheOld()
+        public void SaveObjectDataRefusesShortCellDataAndKeepsTheOld()
         {
             DataBase project = Files.NewProject();
             ObjectDataInfo cell = NewObject(project, 2);
@@ -78,7 +78,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P8_CellAttachments()
+        public void CellAttachments()
         {
             DataBase project = Files.NewProject();
             ObjectAttachProvider attach = project.ObjectAttachProvider;
@@ -97,7 +97,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P8_SaveDataOfAMissingAttachmentThrowsAndInsertsNothing()
+        public void SaveDataOfAMissingAttachmentThrowsAndInsertsNothing()
         {
             DataBase project = Files.NewProject();
             Assert.ThrowsAny<Exception>(() => project.ObjectAttachProvider.SaveData(1, 1, 1, 1, new byte[] { 1 }));
@@ -105,7 +105,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P9_RawRecordsAndTheirSheets()
+        public void RawRecordsAndTheirSheets()
         {
             DataBase project = Files.NewProject();
             RawObjectProvider raw = project.RawObjectProvider;
@@ -135,7 +135,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P10_ObjectPointers()
+        public void ObjectPointers()
         {
             DataBase project = Files.NewProject();
             project.ObjectPtrProvider.Insert(3, "Excavation", 2);
@@ -149,7 +149,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P11_ProjectInformation()
+        public void ProjectInformation()
         {
             DataBase project = Files.NewProject();
             ProjectInfoDictProvider info = project.ProjectInfoDictProvider;
@@ -198,7 +198,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P11_CachedLookupByATokenTwoRowsShareReturnsNothing()
+        public void CachedLookupByATokenTwoRowsShareReturnsNothing()
         {
             DataBase project = Files.NewProject();
             project.ProjectInfoDictProvider.InsertProjectInfoDictData("一", "N-1", "DUP", "1", true);
@@ -209,7 +209,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P12_LocalVariables()
+        public void LocalVariables()
         {
             DataBase project = Files.NewProject();
             LocalVarDictProvider vars = project.LocalVarDictProvider;

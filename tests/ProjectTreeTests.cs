@@ -51,7 +51,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P1_TheProjectRecord()
+        public void TheProjectRecord()
         {
             DataBase project = Files.NewProject();
             project.ProjectProvider.NewProject("Bridge");
@@ -71,7 +71,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P2_Trees()
+        public void Trees()
         {
             DataBase project = Files.NewProject();
             TreeProvider trees = project.TreeProvider;
@@ -92,7 +92,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P3_FoldersAndRootFolders()
+        public void FoldersAndRootFolders()
         {
             DataBase project = Files.NewProject();
             TreeNodeProvider nodes = project.TreeNodeProvider;
@@ -135,7 +135,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P3_RenamesMovesAndOrder()
+        public void RenamesMovesAndOrder()
         {
             DataBase project = Files.NewProject();
             TreeNodeProvider nodes = project.TreeNodeProvider;
@@ -190,7 +190,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P3_InsertsMergesAndDeletes()
+        public void InsertsMergesAndDeletes()
         {
             DataBase project = Files.NewProject();
             TreeNodeProvider nodes = project.TreeNodeProvider;
@@ -236,7 +236,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P4_DocumentsFromATemplateLibrary()
+        public void DocumentsFromATemplateLibrary()
         {
             DataBase project = Files.NewProject();
             Template.DataBase library = Template.DataBase.CreateInstance(Files.FromSql("Template.sql"));
@@ -287,7 +287,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P4_DocumentsNamedFromAFormsTree()
+        public void DocumentsNamedFromAFormsTree()
         {
             DataBase project = Files.NewProject();
             Template.DataBase library = Template.DataBase.CreateInstance(Files.FromSql("Template.sql"));
@@ -321,7 +321,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P5_UserDocumentsAndCopies()
+        public void UserDocumentsAndCopies()
         {
             DataBase project = Files.NewProject();
             TreeNodeProvider nodes = project.TreeNodeProvider;
@@ -368,7 +368,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P6_SummaryDocumentsAndQueries()
+        public void SummaryDocumentsAndQueries()
         {
             DataBase project = Files.NewProject();
             TreeNodeInfo root = project.TreeNodeProvider.CreateNewRootFolder(1, "Root");
@@ -421,7 +421,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void P6_RollbackAfterCreateSummaryDocTLeavesNoNode()
+        public void RollbackAfterCreateSummaryDocTLeavesNoNode()
         {
             DataBase project = Files.NewProject();
             TreeNodeInfo root = project.TreeNodeProvider.CreateNewRootFolder(1, "Root");

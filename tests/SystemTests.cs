@@ -18,14 +18,14 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void S1_InstanceOpensTheSystemDatabaseBesideTheProgram()
+        public void InstanceOpensTheSystemDatabaseBesideTheProgram()
         {
             Assert.Same(Sys, System.DataBase.Instance);
             Assert.Equal("检验批汇总表", Sys.CategoryDictProvider.GetSummaryCategorys().Rows[0]["Name"]);
         }
 
         [Fact]
-        public void S1_FirstOpenRebuildsAnOldCategoryDict()
+        public void FirstOpenRebuildsAnOldCategoryDict()
         {
             // A program laid out as it is installed: bin/ with the library, Template/System.mys beside it.
             string root = Files.NewFolder();
@@ -53,7 +53,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void S2_ReadsTheIdentityAndRecordsAVersion()
+        public void ReadsTheIdentityAndRecordsAVersion()
         {
             System.DBInfo info = Sys.DBInfoProvider.DBInfo;
             Assert.Equal("6f1c2e9a-3d4b-4a8e-9c21-5b7d0e4f8a13", info.DBID);
@@ -71,7 +71,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void S3_NewProjectIsACopyOfTheBlankProject()
+        public void NewProjectIsACopyOfTheBlankProject()
         {
             string folder = Files.NewFolder();
             Project.DataBase project = Sys.NewProject("new.prj", folder);
@@ -83,7 +83,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void S4_ClassificationDictionaries()
+        public void ClassificationDictionaries()
         {
             Cat1DictProvider cat1 = Sys.Cat1DictProvider;
             Assert.Equal(1, cat1.GetIDByToken("01"));
@@ -129,7 +129,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void S5_FileTypesNodeTypesAndTreeIcons()
+        public void FileTypesNodeTypesAndTreeIcons()
         {
             FileTypeDictInfo cell = Sys.FileTypeDictProvider.GetFileType(1);
             Assert.Equal("cll", cell.Extension);
@@ -149,7 +149,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void S6_OptionTexts()
+        public void OptionTexts()
         {
             OptionTextDictProvider options = Sys.OptionTextDictProvider;
             Assert.Equal("晴;阴;雨", options.GetOptionTextDictInfoByVar("weather").Text);
@@ -177,7 +177,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void S6_CachedLookupByAVarTwoRowsShareReturnsNothing()
+        public void CachedLookupByAVarTwoRowsShareReturnsNothing()
         {
             OptionTextDictProvider options = Sys.OptionTextDictProvider;
             string var = "D" + Guid.NewGuid().ToString("N");
@@ -189,7 +189,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void S7_InstalledTemplateLibraries()
+        public void InstalledTemplateLibraries()
         {
             TemplateDictProvider templates = Sys.TemplateDictProvider;
             string id = Guid.NewGuid().ToString();
@@ -210,7 +210,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void S8_ReferenceLists()
+        public void ReferenceLists()
         {
             Assert.Equal("GB 50300", Sys.RefStandardDictProvider.GetRefStandardList().Rows[0]["Name"]);
             Assert.Equal(2, Sys.ProjectInfoTypeDictProvider.GetProjectInfoTypeDictList().Rows.Count);

@@ -8,7 +8,7 @@ namespace Informant.DataProvider.Tests
     public class TemplateTests
     {
         [Fact]
-        public void T1_ReadsATemplateLibrary()
+        public void ReadsATemplateLibrary()
         {
             DataBase library = DataBase.CreateInstance(Files.FromSql("Template.sql"));
             Assert.Equal("TPL-A", library.UniqueID);
@@ -38,7 +38,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void T2_PackageReadsItsHeaderAndTables()
+        public void PackageReadsItsHeaderAndTables()
         {
             Package package = Package.CreateInstance(Files.FromSql("Package.sql"));
             Assert.Equal("tpl-a", package.UniqueID);
@@ -54,7 +54,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void T2_UpgradesALibraryFromAPackage()
+        public void UpgradesALibraryFromAPackage()
         {
             string file = Files.FromSql("Template.sql");
             DataBase library = DataBase.CreateInstance(file);
@@ -83,7 +83,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void T2_RefusesAPackageForAnotherLibraryOrDate()
+        public void RefusesAPackageForAnotherLibraryOrDate()
         {
             string file = Files.FromSql("Template.sql");
             string other = Files.FromSql("Package.sql");
@@ -95,7 +95,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void T2_AFailurePartWayLeavesTheLibraryAsItWas()
+        public void AFailurePartWayLeavesTheLibraryAsItWas()
         {
             string file = Files.FromSql("Template.sql");
             string package = Files.FromSql("Package.sql");
@@ -108,7 +108,7 @@ namespace Informant.DataProvider.Tests
         }
 
         [Fact]
-        public void T2_ALibraryWithoutCat4IDAndIs50300TakesThePackage()
+        public void ALibraryWithoutCat4IDAndIs50300TakesThePackage()
         {
             string file = Files.FromSql("Template.sql");
             Files.Execute(file, "create table t2 as select ID,Name,ObjectTypeID,FileTypeID,Serial,CategoryID,Cat1ID,Cat2ID,Cat3ID,ObjectStatusID,Data,Inc from template;"
