@@ -100,7 +100,7 @@ namespace Informant.DataProvider
             StringBuilder stb = new StringBuilder(paraValue);
             // Doubles single quotes so the value can sit inside a quoted SQL literal, e.g. O'Neil
             // becomes O''Neil; a null argument builds an empty string.
-            return stb.Replace("'", "''").ToString(); ;
+            return stb.Replace("'", "''").ToString();
         }
     }
 

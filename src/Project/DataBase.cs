@@ -836,8 +836,7 @@ namespace Informant.DataProvider.Project
             foreach (DataRow dr in dt1.Rows)
             {
                 string tableName = dr["tbl_name"].ToString();
-                string sqlstr = null;
-                sqlstr = "select * from " + tableName + " where 1=0";
+                string sqlstr = "select * from " + tableName + " where 1=0";
                 DataTable dt2 = m_DB.DataTable(sqlstr);
                 dt2.TableName = tableName;
                 ds.Tables.Add(dt2);

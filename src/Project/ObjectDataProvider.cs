@@ -223,7 +223,7 @@ namespace Informant.DataProvider.Project
                     int ntmp = int.Parse(row["FileTypeID"].ToString());
                     if (ntmp == 1 || ntmp == 2)
                     {
-                        if (int.Parse(DBHelper.ExecuteScalar(("select ifnull(length(data),0) from object where id=" + objID.ToString()).ToString() , tran).ToString()) < 1000)
+                        if (int.Parse(DBHelper.ExecuteScalar("select ifnull(length(data),0) from object where id=" + objID.ToString(), tran).ToString()) < 1000)
                         {
                             throw new Exception("CELL文档保存错误！ObjID=" + objID.ToString());
                         }
@@ -279,7 +279,7 @@ namespace Informant.DataProvider.Project
                     int ntmp = int.Parse(row["FileTypeID"].ToString());
                     if (ntmp == 1 || ntmp == 2)
                     {
-                        if (int.Parse(DBHelper.ExecuteScalar(("select ifnull(length(data),0) from object where id=" + objID.ToString()).ToString(), DataBase.TRANSACTION).ToString()) < 1000)
+                        if (int.Parse(DBHelper.ExecuteScalar("select ifnull(length(data),0) from object where id=" + objID.ToString(), DataBase.TRANSACTION).ToString()) < 1000)
                         {
                             throw new Exception("CELL文档保存错误！ObjID=" + objID.ToString());
                         }
@@ -324,7 +324,7 @@ namespace Informant.DataProvider.Project
                     int ntmp = int.Parse(row["FileTypeID"].ToString());
                     if (ntmp == 1 || ntmp == 2)
                     {
-                        if (int.Parse(DBHelper.ExecuteScalar(("select ifnull(length(data),0) from object where id=" + objID.ToString()).ToString(), trans).ToString()) < 1000)
+                        if (int.Parse(DBHelper.ExecuteScalar("select ifnull(length(data),0) from object where id=" + objID.ToString(), trans).ToString()) < 1000)
                         {
                             throw new Exception("CELL文档保存错误！ObjID=" + objID.ToString());
                         }
@@ -815,7 +815,7 @@ namespace Informant.DataProvider.Project
         /// </summary>
         public bool SaveObjectDatas(DataTable dt)
         {
-            string strSQL = string.Format("select * from object where 1=0");
+            string strSQL = "select * from object where 1=0";
             if (dt != null && dt.Rows.Count > 0)
             {
                 DBHelper.Update(dt, strSQL);

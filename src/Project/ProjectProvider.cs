@@ -75,8 +75,7 @@ namespace Informant.DataProvider.Project
         private int GetProjectID()
         {
             string strSQL = "select id from project";
-            object obj = null;
-            obj = DBHelper.ExecuteScalar(strSQL);
+            object obj = DBHelper.ExecuteScalar(strSQL);
             // With no project row the scalar is null, and Convert.ToInt32 turns null into 0, which
             // both callers treat as absent.
             return Convert.ToInt32(obj);

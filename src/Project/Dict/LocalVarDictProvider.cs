@@ -66,8 +66,7 @@ namespace Informant.DataProvider.Project.Dict
         /// <param name="value"></param>
         public void InsertLocalVarDictData(string name, string var, string value)
         {
-            string sql = null;
-            sql = "insert into localvardict(name,var,thevalue) values('{0}','{1}','{2}')";
+            string sql = "insert into localvardict(name,var,thevalue) values('{0}','{1}','{2}')";
             // Each of the three values passes through Parser.PrepareParamater and is then placed
             // inside single quotes. No id is given, so the row's id is whatever the table assigns.
             sql = string.Format(sql, Parser.PrepareParamater(name), Parser.PrepareParamater(var), Parser.PrepareParamater(value));

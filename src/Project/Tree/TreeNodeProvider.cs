@@ -223,7 +223,7 @@ namespace Informant.DataProvider.Project.Tree
             }
             else
             {
-                strSql = strSql = string.Format("select min(seqno) from treenode where seqno<99999999 and parentid={0}", parentID);
+                strSql = string.Format("select min(seqno) from treenode where seqno<99999999 and parentid={0}", parentID);
             }
 
             object obj = this.DBHelper.ExecuteScalar(strSql, trans as MYDBTransaction);
