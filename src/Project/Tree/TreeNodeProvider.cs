@@ -1227,7 +1227,7 @@ namespace Informant.DataProvider.Project.Tree
             newrow["SeqNO"] = GetNextSeqNo(iParentID, true, trans);
             newrow["ParentID"] = iParentID;
 
-            newrow["TreeNodeTypeID"] = 3;
+            newrow["TreeNodeTypeID"] = (int)TreeNodeTypeEnum.File;
             newrow["ImageID"] = imageid;
             newrow["NodeName"] = Parser.SBC2DBC(nodeName);
             newrow["TemplateUniqueID"] = srcNodeInfo.TemplateUniqueID;
