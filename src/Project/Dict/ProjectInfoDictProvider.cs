@@ -227,28 +227,28 @@ namespace Informant.DataProvider.Project.Dict
                 {
                     // Each line needs at least four comma-separated fields. A shorter line throws
                     // an index error, which rolls back every line before it.
-                    string[] strstrs = lineStr.Split(',');
-                    string token = Parser.PrepareParamater(strstrs[0]);
-                    string implVar = Parser.PrepareParamater(strstrs[1]);
-                    string name = Parser.PrepareParamater(strstrs[2]);
-                    string newToken = Parser.PrepareParamater(strstrs[3]);
+                    string[] fields = lineStr.Split(',');
+                    string token = Parser.PrepareParamater(fields[0]);
+                    string value = Parser.PrepareParamater(fields[1]);
+                    string name = Parser.PrepareParamater(fields[2]);
+                    string newToken = Parser.PrepareParamater(fields[3]);
                     // Existence is checked by newtoken alone, inside the same transaction, so a
                     // newtoken inserted by an earlier line of the same file counts as existing.
-                    object varExist = DBHelper.ExecuteScalar(string.Format("select count(*) from projectinfodict where newtoken='{0}'", newToken), tran);
-                    int varExistus = int.Parse(varExist.ToString());
+                    object count = DBHelper.ExecuteScalar(string.Format("select count(*) from projectinfodict where newtoken='{0}'", newToken), tran);
+                    int existCount = int.Parse(count.ToString());
                     string update = null;
                     // For a newtoken that already exists, only thevalue is replaced, and the name
                     // and token read from the file are ignored. Otherwise the line is inserted as
                     // a user row. For example, "T1,5,Name,N1" updates the N1 row's value to 5 if
                     // N1 exists, and inserts a new user row if it does not.
-                    if (varExistus > 0)
+                    if (existCount > 0)
                     {
-                        update = string.Format("update projectinfodict set thevalue='{0}' where newtoken='{1}'", implVar, newToken);
+                        update = string.Format("update projectinfodict set thevalue='{0}' where newtoken='{1}'", value, newToken);
                     }
                     else
                     {
                         string insert = "insert into projectinfodict(name,newtoken,token,thevalue,isuser) values('{0}','{1}','{2}','{3}',1)";
-                        insert = string.Format(insert, name, newToken, token, implVar);
+                        insert = string.Format(insert, name, newToken, token, value);
                         update = insert;
                     }
                     DBHelper.ExecuteSqlWithTransaction(update, tran);
