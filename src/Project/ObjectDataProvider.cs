@@ -220,8 +220,8 @@ namespace Informant.DataProvider.Project
                     // 1000 bytes (a null Data counts as 0) the save throws, which rolls back both
                     // the content and the project date. Example: 600 bytes of type 2 are rejected,
                     // while 5000 bytes are kept.
-                    int ntmp = int.Parse(row["FileTypeID"].ToString());
-                    if (ntmp == 1 || ntmp == 2)
+                    int fileTypeID = int.Parse(row["FileTypeID"].ToString());
+                    if (fileTypeID == 1 || fileTypeID == 2)
                     {
                         if (int.Parse(DBHelper.ExecuteScalar("select ifnull(length(data),0) from object where id=" + objID.ToString(), tran).ToString()) < 1000)
                         {
@@ -276,8 +276,8 @@ namespace Informant.DataProvider.Project
                 {
                     DBHelper.Update(table, strSQL, DataBase.TRANSACTION);
 
-                    int ntmp = int.Parse(row["FileTypeID"].ToString());
-                    if (ntmp == 1 || ntmp == 2)
+                    int fileTypeID = int.Parse(row["FileTypeID"].ToString());
+                    if (fileTypeID == 1 || fileTypeID == 2)
                     {
                         if (int.Parse(DBHelper.ExecuteScalar("select ifnull(length(data),0) from object where id=" + objID.ToString(), DataBase.TRANSACTION).ToString()) < 1000)
                         {
@@ -321,8 +321,8 @@ namespace Informant.DataProvider.Project
                 {
                     DBHelper.Update(table, strSQL, trans);
 
-                    int ntmp = int.Parse(row["FileTypeID"].ToString());
-                    if (ntmp == 1 || ntmp == 2)
+                    int fileTypeID = int.Parse(row["FileTypeID"].ToString());
+                    if (fileTypeID == 1 || fileTypeID == 2)
                     {
                         if (int.Parse(DBHelper.ExecuteScalar("select ifnull(length(data),0) from object where id=" + objID.ToString(), trans).ToString()) < 1000)
                         {
