@@ -1153,10 +1153,10 @@ namespace Informant.DataProvider.Project
                             ObjectDataInfo objInfo = null;
                             // dtObject is searched by the exported object id. The DataTable.Select
                             // filter is built by joining that integer to "ID=".
-                            DataRow[] drA = dtObject.Select("ID=" + info.ObjectID);
-                            if (drA.Length > 0)
+                            DataRow[] objectRows = dtObject.Select("ID=" + info.ObjectID);
+                            if (objectRows.Length > 0)
                             {
-                                objInfo = Parser.ParseFromDataRow<ObjectDataInfo>(drA[0]);
+                                objInfo = Parser.ParseFromDataRow<ObjectDataInfo>(objectRows[0]);
                             }
                             // Nothing is written when the existing node has no object, even if the
                             // imported node has one.
@@ -1171,8 +1171,8 @@ namespace Informant.DataProvider.Project
                                 // inserted. This leaves no stale cells behind and avoids clashes
                                 // on the ObjectID, Col, Row, Sheet key.
                                 this.ObjectAttachProvider.Delete(newNodeInfo.ObjectID, tran);
-                                DataRow[] drAA = dtObjectAttach.Select("ObjectID=" + info.ObjectID.ToString());
-                                foreach (DataRow drAttach in drAA)
+                                DataRow[] attachRows = dtObjectAttach.Select("ObjectID=" + info.ObjectID.ToString());
+                                foreach (DataRow drAttach in attachRows)
                                 {
                                     ObjectAttachDataInfo attachInfo = Parser.ParseFromDataRow<ObjectAttachDataInfo>(drAttach);
                                     if (attachInfo != null)
@@ -1183,10 +1183,10 @@ namespace Informant.DataProvider.Project
                                 this.RawObjectProvider.Delete(newNodeInfo.ObjectID, tran);
                                 // Raw rows are found by their ID column equal to the exported
                                 // object id and are written under the existing node's object id.
-                                DataRow[] drAA1 = dtRawObject.Select("ID=" + info.ObjectID.ToString());
-                                foreach (DataRow drAttach in drAA1)
+                                DataRow[] rawRows = dtRawObject.Select("ID=" + info.ObjectID.ToString());
+                                foreach (DataRow drRaw in rawRows)
                                 {
-                                    RawObjectDataInfo rawInfo = Parser.ParseFromDataRow<RawObjectDataInfo>(drAttach);
+                                    RawObjectDataInfo rawInfo = Parser.ParseFromDataRow<RawObjectDataInfo>(drRaw);
                                     if (rawInfo != null)
                                     {
                                         this.RawObjectProvider.Insert(newNodeInfo.ObjectID, rawInfo.Sheet, rawInfo.TemplateID, rawInfo.Data, rawInfo.Inc, tran);
@@ -1211,14 +1211,14 @@ namespace Informant.DataProvider.Project
                     // newObjID keeps the exported value and no object, attachment or raw rows are
                     // written.
                     int newObjID = info.ObjectID;
-                    DataRow[] drA = dtObject.Select("ID=" + info.ObjectID);
-                    if (drA.Length > 0)
+                    DataRow[] objectRows = dtObject.Select("ID=" + info.ObjectID);
+                    if (objectRows.Length > 0)
                     {
-                        ObjectDataInfo objInfo = Parser.ParseFromDataRow<ObjectDataInfo>(drA[0]);
+                        ObjectDataInfo objInfo = Parser.ParseFromDataRow<ObjectDataInfo>(objectRows[0]);
                         ObjectDataInfo newObjInfo = ObjectProvider.InsertObject(objInfo, objInfo.IsPartSummary, userID, tran);
                         newObjID = newObjInfo.ID;
-                        DataRow[] drAA = dtObjectAttach.Select("ObjectID=" + info.ObjectID.ToString());
-                        foreach (DataRow drAttach in drAA)
+                        DataRow[] attachRows = dtObjectAttach.Select("ObjectID=" + info.ObjectID.ToString());
+                        foreach (DataRow drAttach in attachRows)
                         {
                             ObjectAttachDataInfo attachInfo = Parser.ParseFromDataRow<ObjectAttachDataInfo>(drAttach);
                             if (attachInfo != null)
@@ -1226,10 +1226,10 @@ namespace Informant.DataProvider.Project
                                 this.ObjectAttachProvider.Insert(newObjID, attachInfo.Col, attachInfo.Row, attachInfo.Sheet, attachInfo.TypeID, attachInfo.Data, tran);
                             }
                         }
-                        DataRow[] drAA1 = dtRawObject.Select("ID=" + info.ObjectID.ToString());
-                        foreach (DataRow drAttach in drAA1)
+                        DataRow[] rawRows = dtRawObject.Select("ID=" + info.ObjectID.ToString());
+                        foreach (DataRow drRaw in rawRows)
                         {
-                            RawObjectDataInfo rawInfo = Parser.ParseFromDataRow<RawObjectDataInfo>(drAttach);
+                            RawObjectDataInfo rawInfo = Parser.ParseFromDataRow<RawObjectDataInfo>(drRaw);
                             if (rawInfo != null)
                             {
                                 this.RawObjectProvider.Insert(newObjID, rawInfo.Sheet, rawInfo.TemplateID, rawInfo.Data, rawInfo.Inc, tran);
